@@ -21,8 +21,15 @@ namespace TransactionProcessor
         public static string logsDir { get; set; } = @"C:\TRANSACTION_PROCESSING\logs";
 
         [STAThread]
-        public static void Main()
+        public static void Main(string[] args)
         {
+            // A first argument is the root folder that holds pending, processed and reports.
+            if (args.Length > 0)
+            {
+                pendingDir = Path.Combine(args[0], "pending");
+                processedDir = Path.Combine(args[0], "processed");
+                reportsDir = Path.Combine(args[0], "reports");
+            }
             // Overflow in the int counters or in the rounded balance casts throws here rather than
             // wrapping.
             checked
