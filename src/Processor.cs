@@ -59,12 +59,12 @@ namespace TransactionProcessor
                             {
                                 //ReadLine = custCode, transactionValue
                                 string custCode = Conversions.ToString(line[0]);
-                                string transactionValue = Conversions.ToString(line[1]);
+                                string transactionValue = line.Length > 1 ? Conversions.ToString(line[1]) : "";
                                 int parseTest;
-                                // Only lines whose customer code parses as an Int32 are counted;
-                                // any other code counts as skipped, but the code is still kept as
-                                // text for matching.
-                                if (Int32.TryParse(custCode, out parseTest))
+                                // Only lines whose customer code parses as an Int32 and whose value
+                                // is numeric are counted; any other line counts as skipped, but the
+                                // code is still kept as text for matching.
+                                if (Int32.TryParse(custCode, out parseTest) && Information.IsNumeric(transactionValue))
                                 {
                                     bool found = false;
                                     transactionsReport.totalTransactions = transactionsReport.totalTransactions + 1;

@@ -38,7 +38,7 @@ namespace TransactionProcessor.Tests
         {
             string root = Root(
                 "a.csv", Header + "1001,50.5\n1002,-40\nABC,10\n",
-                "b.csv", Header + "1003,20\nX1,5\n1002,-10\n");
+                "b.csv", Header + "1003,20\nX1,5\n\n1002,-10\n1004,abc\n");
 
             Processor.Main(new[] { root });
 
@@ -47,7 +47,7 @@ namespace TransactionProcessor.Tests
             string last = Assert.Single(reports, r => r.Contains("Total Accounts: 3"));
             Assert.Contains("Total Credits: ¤70.50", last);
             Assert.Contains("Total Debits: (¤50.00)", last);
-            Assert.Contains("Skipped Transactions: 2", last);
+            Assert.Contains("Skipped Transactions: 4", last);
         }
 
         [Fact]
