@@ -115,8 +115,7 @@ namespace TransactionProcessor
                         try
                         {
                             // The copy fails with IOException when the name already exists in
-                            // processed; that is only logged, and the pending file is still
-                            // deleted below.
+                            // processed; that is logged, and the file is kept in pending.
                             File.Copy(Path.Combine(Processor.pendingDir, fileName), Path.Combine(Processor.processedDir, fileName));
                         }
                         catch (IOException ex)
@@ -124,11 +123,12 @@ namespace TransactionProcessor
                             ProjectData.SetProjectError(ex);
                             IOException e = ex;
                             Console.WriteLine(e.Message);
+                            files = Array.FindAll(files, file => file != fullFileName);
                             ProjectData.ClearProjectError();
                         }
                     }
                     // Deletion waits until every file is processed, so an exception partway leaves
-                    // all pending files in place.
+                    // all pending files in place; files whose copy failed are no longer listed.
                     string[] array = files;
                     for (int j = 0; j < array.Length; j++)
                     {

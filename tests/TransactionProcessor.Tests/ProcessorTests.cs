@@ -61,7 +61,7 @@ namespace TransactionProcessor.Tests
         }
 
         [Fact]
-        public void FilesAreCopiedToProcessedAndPendingIsEmptiedEvenWhenTheCopyExists()
+        public void FilesAreCopiedToProcessedAndRemovedFromPendingUnlessTheCopyExists()
         {
             string root = Root("a.csv", Header + "1001,5\n", "b.csv", Header + "1002,6\n");
             File.WriteAllText(Path.Combine(root, "processed", "b.csv"), "old");
@@ -70,7 +70,7 @@ namespace TransactionProcessor.Tests
 
             Processor.Main(new[] { root });
 
-            Assert.Empty(Directory.GetFiles(Path.Combine(root, "pending")));
+            Assert.Equal(Header + "1002,6\n", File.ReadAllText(Assert.Single(Directory.GetFiles(Path.Combine(root, "pending")))));
             Assert.Equal(Header + "1001,5\n", File.ReadAllText(Path.Combine(root, "processed", "a.csv")));
             Assert.Equal("old", File.ReadAllText(Path.Combine(root, "processed", "b.csv")));
             Assert.Contains("b.csv", output.ToString());
