@@ -120,11 +120,8 @@ namespace TransactionProcessor
                         }
                         catch (IOException ex)
                         {
-                            ProjectData.SetProjectError(ex);
-                            IOException e = ex;
-                            Console.WriteLine(e.Message);
+                            Console.WriteLine(ex.Message);
                             files = Array.FindAll(files, file => file != fullFileName);
-                            ProjectData.ClearProjectError();
                         }
                     }
                     // Deletion waits until every file is processed, so an exception partway leaves
@@ -136,12 +133,9 @@ namespace TransactionProcessor
                         File.Delete(file);
                     }
                 }
-                catch (DirectoryNotFoundException ex2)
+                catch (DirectoryNotFoundException ex)
                 {
-                    ProjectData.SetProjectError(ex2);
-                    DirectoryNotFoundException e2 = ex2;
-                    Console.WriteLine(e2.Message);
-                    ProjectData.ClearProjectError();
+                    Console.WriteLine(ex.Message);
                 }
             }
         }
