@@ -58,8 +58,8 @@ namespace TransactionProcessor
                             if (i != 0)
                             {
                                 //ReadLine = custCode, transactionValue
-                                string custCode = Conversions.ToString(line[0]);
-                                string transactionValue = line.Length > 1 ? Conversions.ToString(line[1]) : "";
+                                string custCode = line[0];
+                                string transactionValue = line.Length > 1 ? line[1] : "";
                                 int parseTest;
                                 // Only lines whose customer code parses as an Int32 and whose value
                                 // is numeric are counted; any other line counts as skipped, but the
@@ -81,7 +81,7 @@ namespace TransactionProcessor
                                     foreach (CustomerAccount account in customerAccounts)
                                     {
                                         //update balance if customer code exists
-                                        if (Operators.CompareString(account.Number, custCode, false) == 0)
+                                        if (account.Number == custCode)
                                         {
                                             // Rounding happens on every update, so fractions are
                                             // lost per transaction: 0.4 added three times leaves
